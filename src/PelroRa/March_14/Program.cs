@@ -142,6 +142,20 @@ namespace PelroRa
 	}
 
 
+	class OsInfo2
+	{
+		public string Name
+		{
+			get { return (string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows NT\CurrentVersion", "ProductName", ""); }
+		}
+
+		public string Edition
+		{
+			get { return (string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows NT\CurrentVersion", "EditionID", ""); }
+		}
+	}
+
+
 	internal class Program
 	{
 		// 0 - Updates is Incompatible
