@@ -15,7 +15,6 @@ static const struct
 	{ "ru_RU", 1049 },
 	{ "ru_MD", 2073 },
 	{ "de_DE", 1031 },
-	{ "fr_FR", 1036 },
 };
 
 unsigned short GetSystemDefaultUILanguage(void)
