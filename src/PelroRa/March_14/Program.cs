@@ -303,7 +303,7 @@ namespace PelroRa
 				}
 				else // Client ОС
 				{
-					if (osVersionEdition.Contains("Home") || osVersionEdition.Contains("Start") || osVersionEdition.Contains("Basic"))
+					if (osVersionEdition.Contains("Home") || osVersionEdition.Contains("Core") || osVersionEdition.Contains("Start") || osVersionEdition.Contains("Basic"))
 					{
 						if (osLanguage == "Russian")
 						{
