@@ -99,9 +99,9 @@ namespace PelroRa.Tests
 			{
 				WithEnvironment("SystemRoot", root, () =>
 				{
-					Assert.True(new OsInfo1().IsWinsowsServerCore());
+					Assert.True(new OsInfo1().IsWindowsServerCore());
 					File.WriteAllText(root + @"\explorer.exe", "");
-					Assert.False(new OsInfo1().IsWinsowsServerCore());
+					Assert.False(new OsInfo1().IsWindowsServerCore());
 				});
 			}
 			finally

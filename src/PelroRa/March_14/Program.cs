@@ -24,7 +24,7 @@ namespace PelroRa
 			return IsOS(OS_ANYSERVER);
 		}
 
-		public bool IsWinsowsServerCore()
+		public bool IsWindowsServerCore()
 		{
 			string root = Environment.GetEnvironmentVariable("SystemRoot", EnvironmentVariableTarget.Process);
 			string explorer = root + @"\explorer.exe";
@@ -176,7 +176,7 @@ namespace PelroRa
 		    string osVersionName = osInfo2.Name;
 			
 			bool isProductServer = osInfo1.IsWindowsServer();
-			bool isProductServerCore = osInfo1.IsWinsowsServerCore();
+			bool isProductServerCore = osInfo1.IsWindowsServerCore();
 			
 			string osVersionEdition = osInfo2.Edition;
 			
@@ -406,7 +406,7 @@ namespace PelroRa
 			string osVersionName = osInfo2.Name;
 			
 			bool isProductServer = osInfo1.IsWindowsServer();
-			bool isProductServerCore = osInfo1.IsWinsowsServerCore();
+			bool isProductServerCore = osInfo1.IsWindowsServerCore();
 			
 			string osVersionEdition = osInfo2.Edition;
 			
@@ -434,7 +434,7 @@ namespace PelroRa
 			string osVersionName = osInfo2.Name;
 			
 			bool isProductServer = osInfo1.IsWindowsServer();
-			bool isProductServerCore = osInfo1.IsWinsowsServerCore();
+			bool isProductServerCore = osInfo1.IsWindowsServerCore();
 			
 			string osVersionEdition = osInfo2.Edition;
 			
