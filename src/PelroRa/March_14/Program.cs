@@ -185,7 +185,6 @@ namespace PelroRa
 			
 			string s1 = "";
 			string s2 = "";
-            DialogResult dialogResult1;
             
 			if (osArchitecture != "amd64")
             {
@@ -195,8 +194,8 @@ namespace PelroRa
 
 				s2 += "\nАрхитектура ОС: " + osArchitecture + " несовместима с обновлениями.\n\n";
 					
-                dialogResult1 = MessageBox.Show(null, s1, "Error! Updates is Incompatible", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                dialogResult1 = MessageBox.Show(null, s2, "Error! Updates is Incompatible", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(null, s1, "Error! Updates is Incompatible", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(null, s2, "Error! Updates is Incompatible", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 
 				return 0;
 			}
@@ -218,8 +217,8 @@ namespace PelroRa
 
 							s2 += Create_CurrentOSConfigRus();
 								
-                            dialogResult1 = MessageBox.Show(null, s1, "Error! Updates is Incompatible", MessageBoxButtons.OK, MessageBoxIcon.Error);
-							dialogResult1 = MessageBox.Show(null, s2, "Error! Updates is Incompatible", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            MessageBox.Show(null, s1, "Error! Updates is Incompatible", MessageBoxButtons.OK, MessageBoxIcon.Error);
+							MessageBox.Show(null, s2, "Error! Updates is Incompatible", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
 							return 0;
 						}
@@ -235,8 +234,8 @@ namespace PelroRa
 
                                 s2 += Create_CurrentOSConfigRus();
 
-                                dialogResult1 = MessageBox.Show(null, s1, "Warning! Updates is Partly Compatible", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                                dialogResult1 = MessageBox.Show(null, s2, "Warning! Updates is Partly Compatible", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                                MessageBox.Show(null, s1, "Warning! Updates is Partly Compatible", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                                MessageBox.Show(null, s2, "Warning! Updates is Partly Compatible", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 
                                 return 4;
 							}
@@ -246,7 +245,7 @@ namespace PelroRa
 
                                 s1 += Create_CurrentOSConfig();
 
-                                dialogResult1 = MessageBox.Show(null, s1, "Warning! Updates is Partly Compatible", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                                MessageBox.Show(null, s1, "Warning! Updates is Partly Compatible", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 
                                 return 5;
 							}
@@ -256,7 +255,7 @@ namespace PelroRa
 
                                 s1 += Create_CurrentOSConfig();
 
-                                dialogResult1 = MessageBox.Show(null, s1, "Error! Updates is Incompatible", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                MessageBox.Show(null, s1, "Error! Updates is Incompatible", MessageBoxButtons.OK, MessageBoxIcon.Error);
 								
 								return 0;
 							}	
@@ -274,8 +273,8 @@ namespace PelroRa
 
                             s2 += Create_CurrentOSConfigRus();
 
-                            dialogResult1 = MessageBox.Show(null, s1, "Success Check Run", MessageBoxButtons.OK, MessageBoxIcon.Information);
-                            dialogResult1 = MessageBox.Show(null, s2, "Success Check Run", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                            MessageBox.Show(null, s1, "Success Check Run", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                            MessageBox.Show(null, s2, "Success Check Run", MessageBoxButtons.OK, MessageBoxIcon.Information);
 
                             return 2;
 						}
@@ -285,7 +284,7 @@ namespace PelroRa
 
                             s1 += Create_CurrentOSConfig();
 
-                            dialogResult1 = MessageBox.Show(null, s1, "Warning! Updates is Partly Compatible", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                            MessageBox.Show(null, s1, "Warning! Updates is Partly Compatible", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 						
 							return 3;
 						}
@@ -295,7 +294,7 @@ namespace PelroRa
 
                             s1 += Create_CurrentOSConfig();
 
-                            dialogResult1 = MessageBox.Show(null, s1, "Error! Updates is Incompatible", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            MessageBox.Show(null, s1, "Error! Updates is Incompatible", MessageBoxButtons.OK, MessageBoxIcon.Error);
 								
 							return 0;
 						}
@@ -326,7 +325,7 @@ namespace PelroRa
 
                             s1 += Create_CurrentOSConfig();
 
-                            dialogResult1 = MessageBox.Show(null, s1, "Warning! Updates is Partly Compatible", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                            MessageBox.Show(null, s1, "Warning! Updates is Partly Compatible", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 						
 							return 7;
 						}
@@ -336,7 +335,7 @@ namespace PelroRa
 
                             s1 += Create_CurrentOSConfig();
 
-                            dialogResult1 = MessageBox.Show(null, s1, "Error! Updates is Incompatible", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            MessageBox.Show(null, s1, "Error! Updates is Incompatible", MessageBoxButtons.OK, MessageBoxIcon.Error);
 								
 							return 0;
 						}
@@ -353,8 +352,8 @@ namespace PelroRa
 
                             s2 += Create_CurrentOSConfigRus();
 
-                            dialogResult1 = MessageBox.Show(null, s1, "Success Check Run", MessageBoxButtons.OK, MessageBoxIcon.Information);
-                            dialogResult1 = MessageBox.Show(null, s2, "Success Check Run", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                            MessageBox.Show(null, s1, "Success Check Run", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                            MessageBox.Show(null, s2, "Success Check Run", MessageBoxButtons.OK, MessageBoxIcon.Information);
 
                             return 2;
 						}
@@ -364,7 +363,7 @@ namespace PelroRa
 
                             s1 += Create_CurrentOSConfig();
 
-                            dialogResult1 = MessageBox.Show(null, s1, "Warning! Updates is Partly Compatible", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                            MessageBox.Show(null, s1, "Warning! Updates is Partly Compatible", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 						
 							return 3;
 						}
@@ -374,7 +373,7 @@ namespace PelroRa
 
                             s1 += Create_CurrentOSConfig();
 
-                            dialogResult1 = MessageBox.Show(null, s1, "Error! Updates is Incompatible", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            MessageBox.Show(null, s1, "Error! Updates is Incompatible", MessageBoxButtons.OK, MessageBoxIcon.Error);
 								
 							return 0;
 						}
@@ -391,8 +390,8 @@ namespace PelroRa
 
 				s2 += Create_CurrentOSConfigRus();
 
-                dialogResult1 = MessageBox.Show(null, s1, "Error! Updates is Incompatible", MessageBoxButtons.OK, MessageBoxIcon.Error);
-				dialogResult1 = MessageBox.Show(null, s2, "Error! Updates is Incompatible", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(null, s1, "Error! Updates is Incompatible", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				MessageBox.Show(null, s2, "Error! Updates is Incompatible", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				
 				return 0;
 			}
